@@ -25,15 +25,15 @@ namespace RssAggregationJob
         public static void FetchFeeds(
             [QueueInput] string feeds)
         {
-            // An empty queue message still yields one empty address, because splitting never
-            // returns zero elements.
-            List<string> _feeds = feeds.Split(char.Parse(";")).ToList();
+            // Blank addresses, as from a trailing separator, are skipped, so an empty message
+            // stores no posts.
+            List<string> _feeds = feeds.Split(char.Parse(";"), StringSplitOptions.RemoveEmptyEntries).ToList();
             List<BlogPost> posts = new List<BlogPost>();
 
             Parallel.ForEach(_feeds,
             url =>
             {
-                XmlReader reader = XmlReader.Create(url);
+                using XmlReader reader = XmlReader.Create(url);
                 SyndicationFeed feed = SyndicationFeed.Load(reader);
                 reader.Close();
 
@@ -46,10 +46,10 @@ namespace RssAggregationJob
                         posts.Add(new BlogPost
                         {
                             Author = feed.Title.Text,
-                            Content = item.Summary.Text,
-                            Link = item.Links.FirstOrDefault().Uri.ToString(),
+                            Content = item.Summary?.Text ?? string.Empty,
+                            Link = item.Links.FirstOrDefault()?.Uri.ToString(),
                             PublishedDate = item.PublishDate.Date,
-                            Title = item.Title.Text
+                            Title = item.Title?.Text
                         });
                     }
                 }

@@ -24,12 +24,12 @@ namespace RssAggregationJob.Tests
             var db = new SqliteConnection("Data Source=posts.db");
             db.Execute("drop table if exists Posts;" + File.ReadAllText("Posts.sql"));
             string feeds = Feed("Ann", Item("a1", 1, "short") + Item("a3", 3, new string('x', 50))) + ";" +
-                Feed("Bob", Item("b2", 2, "mid"));
-            const string select = "select Title || ' ' || Author || ' ' || Content from Posts";
+                Feed("Bob", Item("b2", 2, "mid") + "<item><title>b0</title></item><item><link>http://x/s</link><description>solo</description></item>");
+            const string select = "select ifnull(Title, '-') || ' ' || Author || ' ' || Content from Posts";
 
             Program.FetchFeeds(feeds);
             var stored = db.Query<string>(select);
-            Assert.Equal(new[] { "a3 Ann " + new string('x', 40) + "...", "b2 Bob mid...", "a1 Ann short..." }, stored);
+            Assert.Equal(new[] { "a3 Ann " + new string('x', 40) + "...", "b2 Bob mid...", "a1 Ann short...", "b0 Bob ...", "- Bob solo..." }, stored);
 
             Assert.Throws<AggregateException>(() => Program.FetchFeeds("Ann;missing.xml"));
             Assert.Equal(stored, db.Query<string>(select));
