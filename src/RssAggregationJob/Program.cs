@@ -27,7 +27,7 @@ namespace RssAggregationJob
         {
             // Blank addresses, as from a trailing separator, are skipped, so an empty message
             // stores no posts.
-            List<string> _feeds = feeds.Split(char.Parse(";"), StringSplitOptions.RemoveEmptyEntries).ToList();
+            List<string> _feeds = feeds.Split(';', StringSplitOptions.RemoveEmptyEntries).ToList();
             List<BlogPost> posts = new List<BlogPost>();
 
             Parallel.ForEach(_feeds,
