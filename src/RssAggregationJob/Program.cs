@@ -27,10 +27,10 @@ namespace RssAggregationJob
         {
             // Blank addresses, as from a trailing separator, are skipped, so an empty message
             // stores no posts.
-            List<string> _feeds = feeds.Split(';', StringSplitOptions.RemoveEmptyEntries).ToList();
+            List<string> urls = feeds.Split(';', StringSplitOptions.RemoveEmptyEntries).ToList();
             List<BlogPost> posts = new List<BlogPost>();
 
-            Parallel.ForEach(_feeds,
+            Parallel.ForEach(urls,
             url =>
             {
                 using XmlReader reader = XmlReader.Create(url);
